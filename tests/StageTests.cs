@@ -120,4 +120,37 @@ public class StageTests
         Assert.Equal("Note 1: Needed for site C111 only.", stage.GetSchemaByID("eod", "nasopharynx").GetTable(0).GetNote(0));
         Assert.Equal(("", null, null), (table.GetCode(4, 0), table.GetColumnTitle(2), table.GetNote(0)));
     }
+
+    [Fact]
+    public void ValidatesACodeAgainstTheTable()
+    {
+        SchemaTable ki67 = stage.GetTableByDataItem("tnm", "breast", DataItem.KI67);
+        Assert.True(stage.ValidateCode(ref ki67, "050"));
+        Assert.True(stage.ValidateCode(ref ki67, "5.5"));
+        Assert.True(stage.ValidateCode(ref ki67, "XXX.9"));
+        Assert.False(stage.ValidateCode(ref ki67, "150"));
+        Assert.False(stage.ValidateCode(ref ki67, "100.5"));
+        Assert.False(stage.ValidateCode(ref ki67, "Not documented"));
+        Assert.False(stage.ValidateCode(ref ki67, ""));
+        SchemaTable none = null;
+        Assert.False(stage.ValidateCode(ref none, "050"));
+    }
+
+    [Fact]
+    public void ReadsTheEndsOfCodeRanges()
+    {
+        SchemaTable ki67 = stage.GetTableByDataItem("tnm", "breast", DataItem.KI67);
+        Assert.True(stage.IsCodeRange(ref ki67, 0, 0, out int low, out int high));
+        Assert.Equal((0, 100), (low, high));
+        Assert.True(stage.IsCodeFloatRange(ref ki67, 1, 0, out float floatLow, out float floatHigh));
+        Assert.Equal((0.1f, 99.9f), (floatLow, floatHigh));
+
+        // a decimal range is no whole-number range, and the reverse; nor is a plain code or text
+        Assert.False(stage.IsCodeRange(ref ki67, 1, 0, out low, out high));
+        Assert.False(stage.IsCodeFloatRange(ref ki67, 0, 0, out floatLow, out floatHigh));
+        Assert.False(stage.IsCodeRange(ref ki67, 2, 0, out low, out high));
+        Assert.False(stage.IsCodeRange(ref ki67, 0, 1, out low, out high));
+        Assert.False(stage.IsCodeRange(ref ki67, 3, 0, out low, out high));
+        Assert.Equal((0, 0, 0f, 0f), (low, high, floatLow, floatHigh));
+    }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Oncology;
 
@@ -193,23 +194,75 @@ public class SchemaTable
         return code;
     }
 
+    /// <summary>
+    /// True where the code equals a code in a column that is not a description, or lies inside a
+    /// whole-number or decimal range that such a cell holds.
+    /// </summary>
     public bool ValidateCode(String code)
     {
-        return true;
+        for (int i = 0; i < NumRows(); i++)
+        {
+            for (int j = 0; j < NumColumns(); j++)
+            {
+                if (IsColumnDescription(j))
+                    continue;
+
+                if (GetCode(i, j) == code)
+                    return true;
+
+                int low, high, value;
+                if (IsCodeRange(i, j, out low, out high) &&
+                    int.TryParse(code, NumberStyles.None, CultureInfo.InvariantCulture, out value) &&
+                    value >= low && value <= high)
+                    return true;
+
+                float floatLow, floatHigh, floatValue;
+                if (IsCodeFloatRange(i, j, out floatLow, out floatHigh) &&
+                    float.TryParse(code, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out floatValue) &&
+                    floatValue >= floatLow && floatValue <= floatHigh)
+                    return true;
+            }
+        }
+
+        return false;
     }
 
+    /// <summary>
+    /// True where the code is a whole-number range such as "000-100"; otherwise low and high are 0.
+    /// </summary>
     public bool IsCodeRange(int i, int j, out int low, out int high)
     {
         low = 0;
         high = 0;
-        return true;
+
+        string[] ends = GetCode(i, j).Split('-');
+        if (ends.Length == 2 &&
+            int.TryParse(ends[0], NumberStyles.None, CultureInfo.InvariantCulture, out low) &&
+            int.TryParse(ends[1], NumberStyles.None, CultureInfo.InvariantCulture, out high))
+            return true;
+
+        low = 0;
+        high = 0;
+        return false;
     }
 
+    /// <summary>
+    /// True where the code is a range whose ends have a decimal point, such as "0.1-99.9".
+    /// </summary>
     public bool IsCodeFloatRange(int i, int j, out float low, out float high)
     {
         low = 0;
         high = 0;
-        return true;
+
+        string[] ends = GetCode(i, j).Split('-');
+        if (ends.Length == 2 && ends[0].Contains('.') && ends[1].Contains('.') &&
+            float.TryParse(ends[0], NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out low) &&
+            float.TryParse(ends[1], NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out high))
+            return true;
+
+        low = 0;
+        high = 0;
+        return false;
     }
 };
 
