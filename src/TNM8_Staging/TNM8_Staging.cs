@@ -78,7 +78,7 @@ public class Schema
         if (i < 0 || i >= NumSSDIs())
             return DataItem.NONE;
 
-        return (DataItem)SSDIs[i];
+        return SSDIs[i];
     }
 
     public DataItem GetRequiredDataItemForStaging(int i)
@@ -86,7 +86,7 @@ public class Schema
         if (i < 0 || i >= NumRequiredDataItemsForStaging())
             return DataItem.NONE;
 
-        return (DataItem)RequiredDataItemsForStaging[i];
+        return RequiredDataItemsForStaging[i];
     }
 
     public Algorithm algorithm;
@@ -175,8 +175,6 @@ public class SchemaTable
     /// </summary>
     public string GetCode(int i, int j)
     {
-        String code = "";
-
         if (i < 0 || i >= Data.Count) 
         {
             return "";
@@ -189,9 +187,7 @@ public class SchemaTable
             return "";
         }
 
-        code = row[j];
-
-        return code;
+        return row[j];
     }
 
     /// <summary>
@@ -328,9 +324,7 @@ namespace TNM8_Staging
             // The native integer is cast straight to ErrorCode, so a value with no matching member
             // still passes through unchanged.
             errorCode = (ErrorCode)ec;
-            string id = System.Runtime.InteropServices.Marshal.PtrToStringAnsi(p);
-
-            return id;
+            return System.Runtime.InteropServices.Marshal.PtrToStringAnsi(p);
         }
 
         /// <summary>
@@ -384,9 +378,7 @@ namespace TNM8_Staging
             if (index < 0 || index >= List.Count)
                 return null;
 
-            Schema schema = List[index];
-
-            return schema;
+            return List[index];
         }
 
         /// <summary>
@@ -602,8 +594,7 @@ namespace TNM8_Staging
                         column.Title = System.Runtime.InteropServices.Marshal.PtrToStringAnsi(p);
 
                         column.IsDescription = TNM8_Interop.TNM_IsTableColumnDescription(algorithm, i, j, k, ref ec);
-                        DataItem dataItem = (DataItem)TNM8_Interop.TNM_GetTableColumnDataItem(algorithm, i, j, k, ref ec);
-                        column.Item = dataItem;
+                        column.Item = (DataItem)TNM8_Interop.TNM_GetTableColumnDataItem(algorithm, i, j, k, ref ec);
 
                         table.Columns.Add(column);
                     }
@@ -616,8 +607,7 @@ namespace TNM8_Staging
                         for (int l = 0; l < numCols; l++)
                         {
                             p = TNM8_Interop.TNM_GetTableCode(algorithm, i, j, k, l, ref ec);
-                            String code = System.Runtime.InteropServices.Marshal.PtrToStringAnsi(p);
-                            row.Add(code);
+                            row.Add(System.Runtime.InteropServices.Marshal.PtrToStringAnsi(p));
                         }
 
                         table.Data.Add(row);
