@@ -12,11 +12,11 @@ public class Schema
     public string Title;
     public string ChapterNumber;
 
-    public System.Collections.Generic.List<SchemaTable> Tables;
+    public List<SchemaTable> Tables;
 
-    public System.Collections.Generic.List<DataItem> SSDIs;
+    public List<DataItem> SSDIs;
 
-    public System.Collections.Generic.List<DataItem> RequiredDataItemsForStaging;
+    public List<DataItem> RequiredDataItemsForStaging;
 
     public int NumTables()
     {
@@ -502,7 +502,7 @@ namespace TNM8_Staging
         /// Rebuilds masterList from the native library for one algorithm: schemas by index, then
         /// per schema its SSDIs, required items and tables with notes, columns and codes.
         /// </summary>
-        private void GetSchemas(String algorithm, ref System.Collections.Generic.List<Schema> masterList)
+        private void GetSchemas(String algorithm, ref List<Schema> masterList)
         {
             // Clearing first means a second call replaces the list rather than appending duplicate
             // schemas.
