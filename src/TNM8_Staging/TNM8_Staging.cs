@@ -346,16 +346,16 @@ namespace TNM8_Staging
         /// </summary>
         public Schema GetSchemaByID(String algorithm, String id)
         {
-            List<Schema> List = null;
+            List<Schema> schemaList = null;
 
             if (algorithm == "tnm")
-                List = tnmSchemaList;
+                schemaList = tnmSchemaList;
             else if (algorithm == "eod")
-                List = eodSchemaList;
+                schemaList = eodSchemaList;
             else
                 return null;
 
-            foreach (Schema schema in List)
+            foreach (Schema schema in schemaList)
             {
                 if (schema.ID == id)
                     return schema;
@@ -366,19 +366,19 @@ namespace TNM8_Staging
 
         public Schema GetSchema(String algorithm, int index)
         {
-            List<Schema> List = null;
+            List<Schema> schemaList = null;
 
             if (algorithm == "tnm")
-                List = tnmSchemaList;
+                schemaList = tnmSchemaList;
             else if (algorithm == "eod")
-                List = eodSchemaList;
+                schemaList = eodSchemaList;
             else
                 return null;
 
-            if (index < 0 || index >= List.Count)
+            if (index < 0 || index >= schemaList.Count)
                 return null;
 
-            return List[index];
+            return schemaList[index];
         }
 
         /// <summary>
@@ -439,16 +439,16 @@ namespace TNM8_Staging
         /// </summary>
         public SchemaTable GetTableByDataItem(String algorithm, String schemaID, DataItem dataItem)
         {
-            List<Schema> List = null;
+            List<Schema> schemaList = null;
 
             if (algorithm == "tnm")
-                List = tnmSchemaList;
+                schemaList = tnmSchemaList;
             else if (algorithm == "eod")
-                List = eodSchemaList;
+                schemaList = eodSchemaList;
             else
                 return null;
 
-            foreach (Schema schema in List)
+            foreach (Schema schema in schemaList)
             {
                 if (schema.ID == schemaID)
                 {
